@@ -97,13 +97,12 @@ public class Ball : MonoBehaviour
             {
                 float dt = (Time.deltaTime) * speed * 5f;
                 toback -= dt;
+                tick -= dt;
                 if(toback <= 0f)
                 {
                     tick += -toback;
                     toback = 0f;
                 }
-                else
-                    tick -= dt;
                 is_offbw = true;
             }
 

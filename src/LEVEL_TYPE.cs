@@ -1,0 +1,7 @@
+public enum LEVEL_TYPE
+{
+    EASY,
+    NORMAL,
+    HARD,
+    DEMO
+}
