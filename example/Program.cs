@@ -29,7 +29,7 @@ public static class Program
             }
             else if (words.Length == 2 && words[0] == "wait" && float.TryParse(words[1], out float seconds))
             {
-                for (float t = 0f; t < seconds; t += Engine.FRAME)
+                for (int i = (int)MathF.Round(seconds / Engine.FRAME); i > 0; i--)
                     Engine.Frame();
             }
             else
