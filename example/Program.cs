@@ -1,6 +1,7 @@
 using UnityEngine;
 using GoogleMobileAds.Api;
 using System;
+using System.Globalization;
 using System.Linq;
 
 /// <summary>
@@ -13,6 +14,7 @@ public static class Program
 
     public static void Main()
     {
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Scene.Build();
         Engine.Frame();
         Show();

@@ -81,8 +81,9 @@ namespace GoogleMobileAds.Api
 
         public void Show()
         {
+            if (loaded)
+                shown++;
             loaded = false;
-            shown++;
         }
     }
 }
