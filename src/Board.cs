@@ -233,6 +233,8 @@ public class Board : MonoBehaviour
         init = false;
         Score = 0;
         stop = false;
+        Ball.holdon = false;
+        reversing = false;
         if(balls !=null && balls.Count >0)
         {
             for(int i=0;i<balls.Count;i++)

@@ -23,10 +23,11 @@ public class DestroySound : MonoBehaviour
         if(tick > 0)
         {
             tick -= Time.deltaTime;
-            // With SetTick(4), this fires every frame once tick drops below 2.
+            // With SetTick(4), this fires once, when tick drops below 2.
             if(maxTick / 2f > tick)
             {
                 onDestroySound(gameObject.name);
+                tick = 0f;
             }
         }
     }

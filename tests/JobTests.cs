@@ -168,7 +168,9 @@ public class JobTests
     public void RestartBeginsTheSameLevelAgain()
     {
         Board board = Play.Start("Hard");
-        board.Score = 5;
+        Play.Colours(board, "010101010222");
+        Shooter.onHit(board.balls[10], 2);
+        Assert.True(Ball.holdon);
         Play.Press("Restart");
         Assert.Empty(board.balls);
         Assert.DoesNotContain(Object.FindObjectsOfType<Ball>(), b => b.Seq >= 0);
@@ -222,6 +224,9 @@ public class JobTests
         Board.PlayAtFile("Snare2");
         Assert.Single(Play.Sounds());
         Play.Wait(0.12f);
+        Board.PlayAtFile("Snare2");
+        Assert.Equal(2, Play.Sounds().Length);
+        Play.Wait(0.02f);
         Board.PlayAtFile("Snare2");
         Assert.Equal(2, Play.Sounds().Length);
         Play.Wait(0.3f);
