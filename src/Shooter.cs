@@ -66,7 +66,7 @@ public class Shooter : MonoBehaviour
 
     void Update()
     {
-        if (!onFire)
+        if (!onFire || Board.stop)
             return;
 
         shot.transform.localPosition += direction * (SHOT_SPEED * Time.deltaTime);

@@ -160,8 +160,11 @@ public class JobTests
         Assert.True(board.balls[0].tick >= 1f);
         Assert.Contains("게임오버 : 0", Play.Texts());
         float tick = board.balls[1].tick;
+        board.balls[4].Type = board.balls[5].Type = board.shooter.shot.Type;
+        board.shooter.OnUp(board.balls[5].transform.position);
         Play.Wait(0.5f);
         Assert.Equal(tick, board.balls[1].tick);
+        Assert.Contains("게임오버 : 0", Play.Texts());
     }
 
     [Fact]
