@@ -152,7 +152,6 @@ public class Ball : MonoBehaviour
             if(poses[0] != prevP)
             {
                 prevP = poses[0];
-                Quaternion rot = ballRenderer.transform.rotation;
                 Vector3 f = ballRenderer.transform.localEulerAngles;
 				
 				// 회전 초기화
@@ -160,8 +159,6 @@ public class Ball : MonoBehaviour
 				
 				// 현재 회전값 적용
 				ballRenderer.transform.localEulerAngles = f;
-				
-                rot = Quaternion.Euler(new Vector3(f.x, f.y, f.z));
             }
 
             // The spin scales with speed against the base of 0.03, so the base speed gives a

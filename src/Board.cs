@@ -308,7 +308,7 @@ public class Board : MonoBehaviour
             }
         }
 
-        GameObject ballObj = GameObject.Instantiate(resBallObj) as GameObject;
+        GameObject ballObj = GameObject.Instantiate(resBallObj);
         ballObj.transform.parent = transform;
         ballObj.transform.localPosition = pathManager.GetPos(hittick)[1];
         Ball ball = ballObj.GetComponent<Ball>();
@@ -330,8 +330,7 @@ public class Board : MonoBehaviour
     void GenBall()
     {
         genCount++;
-        Vector3 p = pathManager.GetPos(0f)[1];
-        GameObject ballObj = GameObject.Instantiate(resBallObj) as GameObject;
+        GameObject ballObj = GameObject.Instantiate(resBallObj);
         ballObj.transform.parent = transform;
         ballObj.transform.localPosition = pathManager.GetPos(0f)[1];
         Ball ball = ballObj.GetComponent<Ball>();
@@ -593,7 +592,6 @@ public class Board : MonoBehaviour
         }
         if(Input.GetMouseButtonDown(0))
         {
-            Vector3 p = cam.ScreenToWorldPoint(Input.mousePosition);
             inputPos = Vector3.zero;
         }
     }
@@ -758,7 +756,7 @@ public class Board : MonoBehaviour
 
     void ShowScore(Ball target,string texts)
     {
-        GameObject scorePopup = GameObject.Instantiate(resScoreTextObj) as GameObject;
+        GameObject scorePopup = GameObject.Instantiate(resScoreTextObj);
         scorePopup.transform.parent = target.transform.parent;
         Vector3 n = target.transform.localPosition;
         scorePopup.transform.localPosition = new Vector3(n.x, n.y, n.z - 1);
@@ -773,8 +771,6 @@ public class Board : MonoBehaviour
     int CheckContinueCount(Ball hit,bool checkCascade)
     {
         int hitIndex = balls.IndexOf(hit);
-        int backmost = 0;
-        int frontmost = 0;
         int continue_count = 0;
 
         for (int i = hitIndex - 1; i >= 0; i--)
@@ -783,7 +779,6 @@ public class Board : MonoBehaviour
             if (check.Type == hit.Type)
             {
                 continue_count++;
-                backmost = i;
             }
             else
             {
@@ -800,7 +795,6 @@ public class Board : MonoBehaviour
             if (check.Type == hit.Type)
             {
                 continue_count++;
-                frontmost = i;
                 removecount++;
             }
             else
@@ -870,10 +864,8 @@ public class Board : MonoBehaviour
             }
         }
 
-        int affected = 0;
         for (int i = 0; i < selected.Count; i++)
         {
-            affected++;
             int idx = balls.IndexOf(selected[i]);
             if (idx < backmost)
                 backmost = idx;

@@ -25,7 +25,7 @@ public class Shooter : MonoBehaviour
         transform.localPosition = shooterPos;
         if (shot == null)
         {
-            GameObject ballObj = GameObject.Instantiate(resBallObj) as GameObject;
+            GameObject ballObj = GameObject.Instantiate(resBallObj);
             ballObj.transform.parent = transform;
             shot = ballObj.GetComponent<Ball>();
         }

@@ -14,10 +14,10 @@ namespace UnityEngine
         public string name;
         internal bool destroyed;
 
-        public static Object Instantiate(Object original)
+        public static T Instantiate<T>(T original) where T : Object
         {
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-            GameObject copy = ((GameObject)original).Clone(map);
+            GameObject copy = ((GameObject)(Object)original).Clone(map);
             foreach (Object clone in map.Values)
             {
                 if (clone is Component component)
@@ -28,7 +28,7 @@ namespace UnityEngine
                 if (clone is MonoBehaviour behaviour)
                     behaviour.Send("Awake");
             }
-            return copy;
+            return (T)(Object)copy;
         }
 
         public static void Destroy(Object obj, float t = 0f)
