@@ -95,7 +95,7 @@ public class Ball : MonoBehaviour
             // was given.
             if (tryReverse || checkRewind)
             {
-                float dt = (Time.deltaTime) * speed * 5f;
+                float dt = Time.deltaTime * speed * 5f;
                 toback -= dt;
                 tick -= dt;
                 if(toback <= 0f)
@@ -123,7 +123,7 @@ public class Ball : MonoBehaviour
             // for example 0.012.
             if (frontAheadTick > 0f)
             {
-                float dt = (Time.deltaTime) * Board.BALL_GAP_CONST * 3f;
+                float dt = Time.deltaTime * Board.BALL_GAP_CONST * 3f;
                 frontAheadTick -= dt;
                 tick += dt;
                 if(frontAheadTick < 0f)
@@ -137,7 +137,7 @@ public class Ball : MonoBehaviour
             // 0.012/0.7 ≈ 0.017 per second, a ball takes about 58 seconds to go from tick 0 to
             // tick 1.
             if (!checkRewind && !tryReverse)
-                tick += (Time.deltaTime) * speed;
+                tick += Time.deltaTime * speed;
 
             // This fires on every step while tick >= 1, not just once; Board sets stop, which ends
             // further steps.
@@ -163,7 +163,7 @@ public class Ball : MonoBehaviour
 
             // The spin scales with speed against the base of 0.03, so the base speed gives a
             // rotation factor of 2.
-            float rotSpeed = ((speed * 2f) / (0.03f));
+            float rotSpeed = speed * 2f / 0.03f;
             float rotX = 0f;
             float rotY = 0f;
             // The spin direction depends on which quadrant the track point lies in; while
@@ -201,7 +201,7 @@ public class Ball : MonoBehaviour
 
     void DoAngle(float px,float py)
     {
-        ballRenderer.transform.Rotate((py) * (100f) * Time.deltaTime,(px) * (100f) * Time.deltaTime, 0);
+        ballRenderer.transform.Rotate(py * 100f * Time.deltaTime, px * 100f * Time.deltaTime, 0);
     }
 
     //speedup cascade

@@ -101,7 +101,7 @@ public class BannerManager : MonoBehaviour {
         interstitial.OnAdLoaded += HandleOnAdLoaded;
         interstitial.OnAdFailedToLoad += HandleOnAdFailed;
 
-            // Interstitial 광고를 로드합니다.
+        // Interstitial 광고를 로드합니다.
         TryRequestInterstitial();
     }
 }

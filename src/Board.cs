@@ -52,11 +52,9 @@ public class Board : MonoBehaviour
         get { return score; }
         set
         {
-            {
-                score = value;
-                SetBestScore(level_type, score);
-                txtScore.text = "스코어 : " + score;
-            }
+            score = value;
+            SetBestScore(level_type, score);
+            txtScore.text = "스코어 : " + score;
         }
     }
 
@@ -562,7 +560,7 @@ public class Board : MonoBehaviour
                 else if(hitObj.name == "ButtonHome")
                 {
                     PlayAtFile("click", false);
-                    Board.Round = 1;
+                    Round = 1;
                     BannerManager.TryRequestInterstitial();
                     IntroController.Instance.TryShow();
                 }
@@ -748,7 +746,7 @@ public class Board : MonoBehaviour
         int count = 1;
         for (int i = balls.Count - 2; i >= 0; i--)
         {
-            balls[i].tick = lastTick + count * Board.BALL_GAP_CONST ;
+            balls[i].tick = lastTick + count * BALL_GAP_CONST;
             count++;
         }
     }
