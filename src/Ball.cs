@@ -86,7 +86,7 @@ public class Ball : MonoBehaviour
         if(Seq < 0 || !init)
             return;
 
-        bool is_offbw = false;
+        bool is_backward = false;
         if (Seq != -1 && tick <= 1f)
         {
 
@@ -103,7 +103,7 @@ public class Ball : MonoBehaviour
                     tick += -toback;
                     toback = 0f;
                 }
-                is_offbw = true;
+                is_backward = true;
             }
 
             // The rewind stops only once toback reaches zero. onCascade must have a subscriber, or
@@ -186,7 +186,7 @@ public class Ball : MonoBehaviour
             }
 
             //돌리기 If문
-            if(is_offbw)
+            if(is_backward)
             {
                 DoAngle(-rotX, -rotY);
             }

@@ -16,12 +16,12 @@ public class Board : MonoBehaviour
     public static bool stop = false;
     public bool demo = false;
 
-    public const float WOULD_AHEAD_DISTANCE = 0.7f;
+    public const float NORMAL_RESPAWN = 0.7f;
     /// <summary>
     /// The number of balls spawned quickly at the start; reaching it ends the intro phase.
     /// </summary>
     public static int BALL_OCCUPY_COUNT = 30;
-    public static float BALL_RESPAWN = 0.7f;
+    public static float BALL_RESPAWN = NORMAL_RESPAWN;
     public static float BALL_GAP_CONST = 0.012f;
     public TextMesh txtScore;
     public Camera cam;
@@ -132,7 +132,7 @@ public class Board : MonoBehaviour
     /// <summary>
     /// Returns the nearest ball within BALL_REACH_DISTANCE, or null when none is that close.
     /// </summary>
-    public Ball IsColliderBall(Vector3 p)
+    public Ball FindCollidedBall(Vector3 p)
     {
         float dist = 10f;
         Ball target = null;
@@ -275,7 +275,7 @@ public class Board : MonoBehaviour
     private float waitTick = 0f;
     int oneconti = 0;
     private int Combo = 0;
-    List<Paths> pathes = new List<Paths>();
+    List<Paths> paths = new List<Paths>();
 
     /// <summary>
     /// Inserts a ball just ahead of hit at hit's tick. It returns hit and every ball behind it,
@@ -530,7 +530,7 @@ public class Board : MonoBehaviour
                     shooter.Init();
                 }
                 InvalidateBallInfo();
-                BALL_RESPAWN = WOULD_AHEAD_DISTANCE;
+                BALL_RESPAWN = NORMAL_RESPAWN;
                 for (int i = 0; i < balls.Count; i++)
                 {
                     balls[i].SetSpeed(BALL_GAP_CONST / BALL_RESPAWN);
@@ -704,21 +704,21 @@ public class Board : MonoBehaviour
     /// Called when the rewinding ball closes the gap. The balls behind it stop reversing and holdon
     /// is cleared.
     /// </summary>
-    void OnCascade(Ball iam)
+    void OnCascade(Ball rewound)
     {
         if(reversing)
         {
             reversing = false;
         }
         Ball.holdon = false;
-        int start_idx = balls.IndexOf(iam);
+        int start_idx = balls.IndexOf(rewound);
         for (int i = start_idx - 1; i >= 0; i--)
         {
             balls[i].tryReverse = false;
         }
 
         //앞쪽에 뭉쳐서 
-        int ccount = CheckContinueCount(iam, true);
+        int ccount = CheckContinueCount(rewound, true);
 
         if (ccount >= 2)
         {
@@ -727,9 +727,9 @@ public class Board : MonoBehaviour
                 Combo = 10;
             PlayAtFile("combo" + Combo, false);
             // Cascade matches score double; for example, 2 gives +12.
-            ShowScore(iam, "콤보 +" + (ccount * (ccount + 1) * 2).ToString());
+            ShowScore(rewound, "콤보 +" + (ccount * (ccount + 1) * 2).ToString());
             Score += ccount * (ccount + 1) * 2;
-            DestroyConnects(iam);
+            DestroyConnects(rewound);
         }
         else
         {
@@ -752,14 +752,14 @@ public class Board : MonoBehaviour
     }
 
 
-    void ShowScore(Ball target,string texts)
+    void ShowScore(Ball target,string text)
     {
         GameObject scorePopup = GameObject.Instantiate(resScoreTextObj);
         scorePopup.transform.parent = target.transform.parent;
         Vector3 n = target.transform.localPosition;
         scorePopup.transform.localPosition = new Vector3(n.x, n.y, n.z - 1);
         ScoreText comp = scorePopup.GetComponent<ScoreText>();
-        comp.Init(texts);
+        comp.Init(text);
     }
 
     /// <summary>

@@ -70,7 +70,7 @@ public class Shooter : MonoBehaviour
             return;
 
         shot.transform.localPosition += direction * (SHOT_SPEED * Time.deltaTime);
-        Ball hit = Board.Instance.IsColliderBall(shot.transform.position - Board.Instance.transform.position);
+        Ball hit = Board.Instance.FindCollidedBall(shot.transform.position - Board.Instance.transform.position);
         if (hit != null)
         {
             onHit(hit, shot.Type);

@@ -55,7 +55,7 @@ public class JobTests
         Assert.Null(board.shooter.shot);
         Play.Wait(3f);
         Assert.InRange(board.balls.Count, Board.BALL_OCCUPY_COUNT, Board.BALL_OCCUPY_COUNT + 1);
-        Assert.Equal(Board.WOULD_AHEAD_DISTANCE, Board.BALL_RESPAWN);
+        Assert.Equal(Board.NORMAL_RESPAWN, Board.BALL_RESPAWN);
         Assert.NotNull(board.shooter.shot);
         Assert.Equal(Shooter.shooterPos, board.shooter.transform.localPosition);
         Ball back = board.balls[board.balls.Count - 1];
