@@ -18,7 +18,8 @@ public class Board : MonoBehaviour
 
     public const float NORMAL_RESPAWN = 0.7f;
     /// <summary>
-    /// The number of balls spawned quickly at the start; reaching it ends the intro phase.
+    /// The number of balls spawned quickly at the start; reaching it ends the quick fill and turns
+    /// the shooter on.
     /// </summary>
     public static int BALL_OCCUPY_COUNT = 30;
     public static float BALL_RESPAWN = NORMAL_RESPAWN;
